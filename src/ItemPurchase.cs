@@ -70,7 +70,7 @@ public class ItemPurchase : MonoBehaviour {
 		// A price equal to the balance is allowed.
 		if(_price > PlayerInfo.Instance.Diamond)
 		{
-			UIManager.Instance.showPopup("ChoicePopup", (int)DEF.POPUP_CHOICE_STATE.SHORTAGE_DIAMOND, false);
+			UIManager.Instance.showPopup("ChoicePopup", (int)Def.POPUP_CHOICE_STATE.SHORTAGE_DIAMOND, false);
 		}
 		else
 		{

@@ -10,10 +10,10 @@ using LitJson;
 public class JSONParser{
 
     /// <summary>
-    /// JSON Data -> String
+    /// JSON Data -> JSON text
     /// </summary>
 	public static string Write(JsonData data){
-        return data.ToString();
+        return data.ToJson();
     }
 
 	/// <summary>

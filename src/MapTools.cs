@@ -246,9 +246,9 @@ public class MapTools : MonoBehaviour {
 
 	public void createBG(BGType type){
 		_bgType = type;
-		// The background is not parented under _backgroundParents, so removeAllBG does not remove
-		// it.
 		GameObject bgPart = (GameObject)GameObject.Instantiate(_backgroundList[(int)type]);
+		bgPart.transform.SetParent(_backgroundParents.transform);
+		bgPart.transform.localPosition = Vector3.zero;
 	}
 	public void createLane(LaneType type){
 		_laneType = type;

@@ -584,7 +584,7 @@ public class MoveBall : MonoBehaviour
 		else
 		{
 			// 레벨 5까지는 튜토리얼
-			if (GameManager.Instance.gameMode == GameManager.GameModeType.SINGLE &&
+			if (GameManager.Instance.gameMode == GameManager.GameModeType.STAGE &&
 				PlayerInfo.Instance.level <= 5 && Game.Instance.currentFrame == 0 && Game.Instance.currentRound == 0)
 			{
 				Game.Instance.showTiltTutorial();

@@ -1,0 +1,342 @@
+// Stand-in for the Unity engine: time, screen, files, settings, layers and input; not Unity.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time => (float)Engine.time;
+		public static int frameCount => Engine.frameCount;
+
+		// The fixed step inside FixedUpdate and physics, the frame's time otherwise.
+		public static float deltaTime => Engine.inFixed ? fixedDeltaTime : EngineHost.frameTime;
+
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1080;
+		public static int height { get; set; } = 1920;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	// The paths are settings of the host (Unity's are read-only).
+	public static class Application
+	{
+		public static string dataPath { get; set; } = Directory.GetCurrentDirectory();
+		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-stand-in", "persistent");
+		public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-stand-in", "cache");
+		public static bool isPlaying => true;
+	}
+
+	// One line each on standard error, so that standard output stays the host's.
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Console.Error.WriteLine(message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Console.Error.WriteLine("Warning: " + message);
+		}
+
+		public static void LogError(object message)
+		{
+			Console.Error.WriteLine("Error: " + message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Engine.LogException(exception);
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		public TextAsset() : this("")
+		{
+		}
+
+		public TextAsset(string text)
+		{
+			bytes = Encoding.UTF8.GetBytes(text);
+		}
+
+		internal TextAsset(byte[] data)
+		{
+			bytes = data;
+		}
+
+		public byte[] bytes { get; }
+		public string text => Encoding.UTF8.GetString(bytes);
+	}
+
+	// Files under Application.dataPath + "/Resources"; "Map/3" finds Map/3.bytes (any extension).
+	public static class Resources
+	{
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path, Type type)
+		{
+			string file = FindFile(path);
+			if (file == null)
+			{
+				return null;
+			}
+			Object asset;
+			if (type == typeof(TextAsset))
+			{
+				asset = new TextAsset(File.ReadAllBytes(file));
+			}
+			else if (type == typeof(GameObject))
+			{
+				asset = EngineHost.CreatePrefab(Path.GetFileName(path));
+			}
+			else
+			{
+				asset = (Object)Activator.CreateInstance(type, true);
+			}
+			asset.name = Path.GetFileName(path);
+			return asset;
+		}
+
+		private static string FindFile(string path)
+		{
+			string full = Path.Combine(Application.dataPath, "Resources", path);
+			string dir = Path.GetDirectoryName(full);
+			string name = Path.GetFileName(full);
+			if (!Directory.Exists(dir))
+			{
+				return null;
+			}
+			string[] files = Directory.GetFiles(dir);
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string f in files)
+			{
+				if (Path.GetFileName(f) == name || Path.GetFileNameWithoutExtension(f) == name)
+				{
+					return f;
+				}
+			}
+			return null;
+		}
+	}
+
+	// Kept in persistentDataPath/PlayerPrefs.txt, one "key<TAB>type<TAB>value" line a key.
+	public static class PlayerPrefs
+	{
+		private static Dictionary<string, KeyValuePair<string, string>> entries;
+		private static string loadedFrom;
+
+		private static Dictionary<string, KeyValuePair<string, string>> Entries
+		{
+			get
+			{
+				string dir = Application.persistentDataPath;
+				if (entries == null || loadedFrom != dir)
+				{
+					entries = new Dictionary<string, KeyValuePair<string, string>>();
+					loadedFrom = dir;
+					string file = Path.Combine(dir, "PlayerPrefs.txt");
+					if (File.Exists(file))
+					{
+						foreach (string line in File.ReadAllLines(file))
+						{
+							string[] parts = line.Split('\t');
+							if (parts.Length == 3)
+							{
+								entries[Unescape(parts[0])] = new KeyValuePair<string, string>(parts[1], Unescape(parts[2]));
+							}
+						}
+					}
+				}
+				return entries;
+			}
+		}
+
+		private static string Get(string key, string type)
+		{
+			return Entries.TryGetValue(key, out KeyValuePair<string, string> e) && e.Key == type ? e.Value : null;
+		}
+
+		private static void Set(string key, string type, string value)
+		{
+			Entries[key] = new KeyValuePair<string, string>(type, value);
+			Save();
+		}
+
+		public static int GetInt(string key, int defaultValue = 0)
+		{
+			string v = Get(key, "int");
+			return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		}
+
+		public static float GetFloat(string key, float defaultValue = 0f)
+		{
+			string v = Get(key, "float");
+			return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		}
+
+		public static string GetString(string key, string defaultValue = "")
+		{
+			return Get(key, "string") ?? defaultValue;
+		}
+
+		public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
+		public static void SetFloat(string key, float value) => Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
+		public static void SetString(string key, string value) => Set(key, "string", value ?? "");
+		public static bool HasKey(string key) => Entries.ContainsKey(key);
+
+		public static void Save()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (KeyValuePair<string, KeyValuePair<string, string>> e in Entries)
+			{
+				sb.Append(Escape(e.Key)).Append('\t').Append(e.Value.Key).Append('\t').Append(Escape(e.Value.Value)).Append('\n');
+			}
+			Directory.CreateDirectory(loadedFrom);
+			File.WriteAllText(Path.Combine(loadedFrom, "PlayerPrefs.txt"), sb.ToString());
+		}
+
+		internal static void Drop()
+		{
+			entries = null;
+			loadedFrom = null;
+		}
+
+		private static string Escape(string s)
+		{
+			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+		}
+
+		private static string Unescape(string s)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '\\' && i + 1 < s.Length)
+				{
+					char c = s[++i];
+					sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+				}
+				else
+				{
+					sb.Append(s[i]);
+				}
+			}
+			return sb.ToString();
+		}
+	}
+
+	// "Default" is layer 0; any other name gets a number from 8 on its first use.
+	public struct LayerMask
+	{
+		internal static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
+
+		public static int NameToLayer(string layerName)
+		{
+			if (layerName == "Default")
+			{
+				return 0;
+			}
+			if (!layers.TryGetValue(layerName, out int layer))
+			{
+				layer = 8 + layers.Count;
+				layers[layerName] = layer;
+			}
+			return layer;
+		}
+	}
+
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	// Touches and keys added by the host show for the next frame only; the tilt stays until changed.
+	public static class Input
+	{
+		private static readonly List<Touch> touchList = new List<Touch>();
+		private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		private static Vector2 lastTouch;
+
+		public static Vector3 acceleration { get; set; }
+		public static int touchCount => touchList.Count;
+		public static Touch[] touches => touchList.ToArray();
+
+		public static Touch GetTouch(int index)
+		{
+			return touchList[index];
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return keys.Contains(key);
+		}
+
+		// Host only: finger 0 at this screen position; deltaPosition is from its previous touch.
+		public static void AddTouch(TouchPhase phase, Vector2 position)
+		{
+			Vector2 delta = phase == TouchPhase.Began ? Vector2.zero : position - lastTouch;
+			lastTouch = position;
+			touchList.Add(new Touch { fingerId = 0, phase = phase, position = position, deltaPosition = delta });
+		}
+
+		// Host only: the key is down in the next frame.
+		public static void AddKey(KeyCode key)
+		{
+			keys.Add(key);
+		}
+
+		internal static void EndFrame()
+		{
+			touchList.Clear();
+			keys.Clear();
+		}
+
+		internal static void Clear()
+		{
+			EndFrame();
+			lastTouch = Vector2.zero;
+			acceleration = Vector3.zero;
+		}
+	}
+}
