@@ -126,17 +126,18 @@ public static class Host
 			.OrderBy( x => x.GetParameters().Length == ( rest.Length == 0 ? 0 : 1 ) ? 0 : 1 )
 			.FirstOrDefault();
 		FieldInfo f = type.GetField( name );
-		bool isStatic = m != null ? m.IsStatic : f != null && f.IsStatic;
-		object self = isStatic ? null : typeof( UnityEngine.Object ).GetMethods()
-			.First( x => x.Name == "FindObjectOfType" && x.IsGenericMethod && x.GetParameters().Length == 0 )
-			.MakeGenericMethod( type ).Invoke( null, null );
-
+		if( m == null && f == null )
+		{
+			return "no member " + target + "\n";
+		}
+		bool isStatic = m != null ? m.IsStatic : f.IsStatic;
+		object self = isStatic || !typeof( UnityEngine.Object ).IsAssignableFrom( type ) ? null : UnityEngine.Object.FindObjectOfType( type );
+		if( !isStatic && self == null )
+		{
+			return "no " + type.Name + " in the scene\n";
+		}
 		if( m == null )
 		{
-			if( f == null )
-			{
-				return "no member " + target + "\n";
-			}
 			f.SetValue( self, arg( rest, f.FieldType ) );
 			return "";
 		}

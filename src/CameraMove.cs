@@ -20,6 +20,8 @@ public class CameraMove : MonoBehaviour
 
 	public void camStart()
 	{
+		// The ball waits through the flight and the frame notice; showBoxSelect readies it.
+		Game.Instance._ball.ballStatus = MoveBall.BallStatus.STAND_BY;
 		StopCoroutine( "moveCamera" );
 		StartCoroutine( moveCamera() );
 	}

@@ -228,6 +228,8 @@ public class UIIngame : MonoBehaviour
 
 	public void setTurnNotice( int player )
 	{
+		// The ball waits through the notice; showBoxSelect readies it.
+		Game.Instance._ball.ballStatus = MoveBall.BallStatus.STAND_BY;
 		showNotice( player == 4 ? GameManager.Instance.enemyName : "PLAYER " + player, false );
 	}
 

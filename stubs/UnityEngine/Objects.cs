@@ -374,6 +374,11 @@ namespace UnityEngine
 			{
 				obj.destroyed = true;
 			}
+			Sweep();
+		}
+
+		internal static void Sweep()
+		{
 			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(o => o.destroyed);
 			colliders.RemoveAll(o => o.destroyed);
@@ -393,11 +398,15 @@ namespace UnityEngine
 			}
 		}
 
-		// OnDisable for the whole hierarchy first, then OnDestroy, then everything is marked destroyed.
-		private static void KillTree(GameObject root)
+		// OnDisable for the whole hierarchy first, then OnDestroy, then everything is marked destroyed;
+		// a scene's roots go together, so no behaviour of the scene is gone before all are disabled.
+		internal static void KillTree(params GameObject[] roots)
 		{
 			List<GameObject> all = new List<GameObject>();
-			Gather(root, all);
+			foreach (GameObject root in roots)
+			{
+				Gather(root, all);
+			}
 			foreach (GameObject go in all)
 			{
 				go.dying = true;

@@ -37,13 +37,8 @@ namespace UnityEngine.SceneManagement
 				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been registered.");
 				return;
 			}
-			foreach (GameObject go in Engine.objects.ToArray())
-			{
-				if (go.transform.parent == null && !go.dontDestroy && go.IsLive)
-				{
-					Object.DestroyImmediate(go);
-				}
-			}
+			Engine.KillTree(Engine.objects.FindAll(go => go.transform.parent == null && !go.dontDestroy && go.IsLive).ToArray());
+			Engine.Sweep();
 			Engine.building = true;
 			try
 			{
