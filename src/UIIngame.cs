@@ -294,8 +294,10 @@ public class UIIngame : MonoBehaviour
 
 		if( Game.Instance.isItemUseable() )
 		{
-			_itemBoxManager.gameObject.SetActive( true );
+			// The buttons are turned on before the bar shows, so that its boxes can grey out what
+			// can't be bought.
 			_itemBoxManager.reset();
+			_itemBoxManager.gameObject.SetActive( true );
 		}
 		else
 		{
