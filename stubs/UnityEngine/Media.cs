@@ -53,17 +53,12 @@ namespace UnityEngine
 	{
 	}
 
-	// Nothing plays: Play and Stop only set isPlaying; one-shots are counted and the last one kept.
+	// Nothing plays: Play and Stop only set isPlaying.
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public bool mute { get; set; }
-		public bool loop { get; set; }
-		public float volume { get; set; } = 1;
 		public bool isPlaying { get; private set; }
-		public AudioClip lastOneShot;
-		public float lastOneShotVolume;
-		public int oneShotCount;
 
 		public void Play()
 		{
@@ -77,14 +72,10 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip)
 		{
-			PlayOneShot(clip, 1);
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
-			lastOneShot = clip;
-			lastOneShotVolume = volumeScale;
-			oneShotCount++;
 		}
 	}
 

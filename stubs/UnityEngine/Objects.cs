@@ -32,7 +32,6 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public int GetInstanceID() => id;
 		internal static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
 		public static bool operator ==(Object a, Object b) => ReferenceEquals(a, null) || ReferenceEquals(b, null) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
 		public static bool operator !=(Object a, Object b) => !(a == b);
@@ -54,19 +53,10 @@ namespace UnityEngine
 		public static void Destroy(Object obj) => Engine.Destroy(obj, false);
 		public static void DestroyImmediate(Object obj) => Engine.Destroy(obj, true);
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original);
-		public static Object Instantiate(Object original) => Engine.Instantiate(original);
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => Engine.Find(type, true).Find(o => true);
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find(typeof(T), false).ConvertAll(o => (T)o).ToArray();
 
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null)
-			{
-				go.transform.root.gameObject.dontDestroy = true;
-			}
-		}
 	}
 
 	public sealed class GameObject : Object
@@ -74,7 +64,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeFlag = true;
 		internal bool isAsset;
-		internal bool dontDestroy;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -96,7 +85,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public GameObject gameObject => this;
 		public bool activeSelf => activeFlag;
 
 		public bool activeInHierarchy
@@ -264,10 +252,8 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-		public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
 		// Called on a fresh copy made by Instantiate, after its references were pointed at the copies.
 		internal virtual void OnCopied()

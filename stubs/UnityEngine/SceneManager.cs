@@ -28,7 +28,7 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		// The live objects go (but those kept with DontDestroyOnLoad), the builder runs with Awake and
+		// The live objects go, the builder runs with Awake and
 		// OnEnable held back, then every active behaviour gets Awake, then OnEnable.
 		internal static void LoadNow(string sceneName)
 		{
@@ -37,7 +37,7 @@ namespace UnityEngine.SceneManagement
 				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been registered.");
 				return;
 			}
-			Engine.KillTree(Engine.objects.FindAll(go => go.transform.parent == null && !go.dontDestroy && go.IsLive).ToArray());
+			Engine.KillTree(Engine.objects.FindAll(go => go.transform.parent == null && go.IsLive).ToArray());
 			Engine.Sweep();
 			Engine.building = true;
 			try

@@ -10,7 +10,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time => (float)Engine.time;
-		public static int frameCount => Engine.frameCount;
 
 		// The fixed step inside FixedUpdate and physics, the frame's time otherwise.
 		public static float deltaTime => Engine.inFixed ? fixedDeltaTime : EngineHost.frameTime;
@@ -46,11 +45,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Error.WriteLine(message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.Error.WriteLine("Warning: " + message);
 		}
 
 		public static void LogError(object message)
@@ -187,21 +181,7 @@ namespace UnityEngine
 			return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string v = Get(key, "float");
-			return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-		}
-
-		public static string GetString(string key, string defaultValue = "")
-		{
-			return Get(key, "string") ?? defaultValue;
-		}
-
 		public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
-		public static void SetFloat(string key, float value) => Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
-		public static void SetString(string key, string value) => Set(key, "string", value ?? "");
-		public static bool HasKey(string key) => Entries.ContainsKey(key);
 
 		public static void Save()
 		{
@@ -291,16 +271,15 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	// Touches and keys added by the host show for the next frame only; the tilt stays until changed.
+	// Touches added by the host show for the next frame only; the tilt stays until changed. The device
+	// has no keys.
 	public static class Input
 	{
 		private static readonly List<Touch> touchList = new List<Touch>();
-		private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		private static Vector2 lastTouch;
 
 		public static Vector3 acceleration { get; set; }
 		public static int touchCount => touchList.Count;
-		public static Touch[] touches => touchList.ToArray();
 
 		public static Touch GetTouch(int index)
 		{
@@ -309,7 +288,7 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return keys.Contains(key);
+			return false;
 		}
 
 		// Host only: finger 0 at this screen position; deltaPosition is from its previous touch.
@@ -320,16 +299,9 @@ namespace UnityEngine
 			touchList.Add(new Touch { fingerId = 0, phase = phase, position = position, deltaPosition = delta });
 		}
 
-		// Host only: the key is down in the next frame.
-		public static void AddKey(KeyCode key)
-		{
-			keys.Add(key);
-		}
-
 		internal static void EndFrame()
 		{
 			touchList.Clear();
-			keys.Clear();
 		}
 
 		internal static void Clear()

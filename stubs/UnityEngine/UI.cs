@@ -15,11 +15,6 @@ namespace UnityEngine.Events
 			calls.Add(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			calls.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in calls.ToArray())
@@ -80,15 +75,7 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		private float fill = 1;
-
 		public Sprite sprite { get; set; }
-
-		public float fillAmount
-		{
-			get { return fill; }
-			set { fill = Mathf.Clamp01(value); }
-		}
 
 		public void SetNativeSize()
 		{
