@@ -68,11 +68,6 @@ public class PinControl : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		if( Game.Instance == null )
-		{
-			return;
-		}
-
 		bool isBallMoving = Game.Instance._ball.ballStatus == MoveBall.BallStatus.MOVE;
 
 		if( isBallMoving && !_wasBallMoving )

@@ -5,11 +5,13 @@ using Xunit;
 public class LaneTests
 {
 	[Fact]
-	public void AThrowKnocksPinsAndTheSecondRollCountsOnlyItsOwn()
+	public void AThrowAfterTheTutorialKnocksPinsAndTheSecondRollCountsOnlyItsOwn()
 	{
 		Play.Start( GameManager.GameModeType.STAGE );
 		Play.ToLane();
+		Assert.Contains( "TutorialHint: DRAG LEFT OR RIGHT", Play.Screen() );
 		Play.Throw( 0, 0, 10 );
+		Assert.False( PlayerInfo.Instance.isFirstIngame );
 		Assert.Contains( "pins standing: 4 6 7 10\n", Play.Screen() );
 		Play.Throw( 400, 0, 8 );
 		Assert.Contains( "Row1: | 6 1 |", Play.Screen() );
