@@ -74,11 +74,6 @@ public static class Play
 		return (T)field( target, name ).GetValue( target );
 	}
 
-	public static void Set( object target, string name, object value )
-	{
-		field( target, name ).SetValue( target, value );
-	}
-
 	static FieldInfo field( object target, string name )
 	{
 		for( Type t = target.GetType(); t != null; t = t.BaseType )

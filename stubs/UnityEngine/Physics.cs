@@ -125,6 +125,21 @@ namespace UnityEngine
 				&& amax.z - bmin.z >= Touch && bmax.z - amin.z >= Touch;
 		}
 
+		// OnTriggerEnter/Exit when either side is a trigger, else OnCollisionEnter/Exit, to both sides.
+		private static void Notify(Contact c, string phase)
+		{
+			if (c.a.isTrigger || c.b.isTrigger)
+			{
+				SendAll(c.a.gameObject, "OnTrigger" + phase, c.b);
+				SendAll(c.b.gameObject, "OnTrigger" + phase, c.a);
+			}
+			else
+			{
+				SendAll(c.a.gameObject, "OnCollision" + phase, new Collision { gameObject = c.b.gameObject, collider = c.b });
+				SendAll(c.b.gameObject, "OnCollision" + phase, new Collision { gameObject = c.a.gameObject, collider = c.a });
+			}
+		}
+
 		private static bool Usable(Collider c)
 		{
 			return !c.destroyed && c.enabled && c.gameObject.IsActiveLive;
@@ -265,15 +280,9 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (c.a.isTrigger || c.b.isTrigger)
-				{
-					SendAll(c.a.gameObject, "OnTriggerEnter", c.b);
-					SendAll(c.b.gameObject, "OnTriggerEnter", c.a);
-					continue;
-				}
 				Rigidbody ra = c.a.attachedRigidbody;
 				Rigidbody rbb = c.b.attachedRigidbody;
-				if (!IsStatic(ra) && !IsStatic(rbb))
+				if (!c.a.isTrigger && !c.b.isTrigger && !IsStatic(ra) && !IsStatic(rbb))
 				{
 					// The struck body takes the velocity of the faster one.
 					float sa = ra.velocity.sqrMagnitude;
@@ -287,25 +296,14 @@ namespace UnityEngine
 						ra.velocity = rbb.velocity;
 					}
 				}
-				SendAll(c.a.gameObject, "OnCollisionEnter", new Collision { gameObject = c.b.gameObject, collider = c.b });
-				SendAll(c.b.gameObject, "OnCollisionEnter", new Collision { gameObject = c.a.gameObject, collider = c.a });
+				Notify(c, "Enter");
 			}
 			foreach (Contact c in ended)
 			{
 				// Destroyed, disabled or deactivated colliders just drop out.
-				if (!Usable(c.a) || !Usable(c.b))
+				if (Usable(c.a) && Usable(c.b))
 				{
-					continue;
-				}
-				if (c.a.isTrigger || c.b.isTrigger)
-				{
-					SendAll(c.a.gameObject, "OnTriggerExit", c.b);
-					SendAll(c.b.gameObject, "OnTriggerExit", c.a);
-				}
-				else
-				{
-					SendAll(c.a.gameObject, "OnCollisionExit", new Collision { gameObject = c.b.gameObject, collider = c.b });
-					SendAll(c.b.gameObject, "OnCollisionExit", new Collision { gameObject = c.a.gameObject, collider = c.a });
+					Notify(c, "Exit");
 				}
 			}
 		}
