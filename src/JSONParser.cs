@@ -10,7 +10,7 @@ using LitJson;
 public class JSONParser{
 
     /// <summary>
-    /// JSON Data -> JSON text
+    /// JSON Data -> String
     /// </summary>
 	public static string Write(JsonData data){
         return data.ToJson();
