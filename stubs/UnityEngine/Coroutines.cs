@@ -35,7 +35,6 @@ namespace UnityEngine
 		internal int pass;
 		internal double until;
 		internal object waitOn;
-		internal List<Coroutine> waiters;
 
 		internal Coroutine()
 		{
@@ -60,7 +59,6 @@ namespace UnityEngine
 		private const int Seconds = 1;
 		private const int EndOfFrame = 2;
 		private const int Web = 3;
-		private const int Child = 4;
 
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		private static int passCount;
@@ -94,7 +92,7 @@ namespace UnityEngine
 			// One that stops itself goes on to its next yield and ends there.
 			if (!co.running)
 			{
-				Finish(co, false);
+				Finish(co);
 			}
 		}
 
@@ -110,7 +108,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static void Finish(Coroutine co, bool resumeWaiters)
+		private static void Finish(Coroutine co)
 		{
 			if (co.done)
 			{
@@ -119,85 +117,51 @@ namespace UnityEngine
 			co.done = true;
 			coroutines.Remove(co);
 			co.owner.routines.Remove(co);
-			if (resumeWaiters && co.waiters != null)
-			{
-				foreach (Coroutine w in co.waiters.ToArray())
-				{
-					if (!w.done && !w.stopped && !w.running && w.waitOn == co)
-					{
-						Step(w);
-					}
-				}
-			}
 		}
 
 		private static void Step(Coroutine co)
 		{
 			co.pass = passCount;
-			while (true)
+			bool more;
+			co.running = true;
+			try
 			{
-				if (co.stopped)
-				{
-					Finish(co, false);
-					return;
-				}
-				bool more;
-				co.running = true;
-				try
-				{
-					more = co.routine.MoveNext();
-				}
-				catch (Exception e)
-				{
-					LogException(e);
-					more = false;
-				}
-				co.running = false;
-				if (co.stopped || !more)
-				{
-					Finish(co, !co.stopped);
-					return;
-				}
-				object y = co.routine.Current;
-				co.frame = frameCount;
-				co.waitOn = y;
-				if (y is WaitForSeconds w)
-				{
-					co.wait = Seconds;
-					co.until = time + w.seconds;
-				}
-				else if (y is WaitForEndOfFrame)
-				{
-					co.wait = EndOfFrame;
-				}
-				else if (y is WWW)
-				{
-					co.wait = Web;
-				}
-				else if (y is Coroutine || y is IEnumerator)
-				{
-					Coroutine child = y as Coroutine ?? StartCoroutine(co.owner, (IEnumerator)y);
-					if (child == null || child.done)
-					{
-						continue;
-					}
-					co.wait = Child;
-					co.waitOn = child;
-					if (child.waiters == null)
-					{
-						child.waiters = new List<Coroutine>();
-					}
-					child.waiters.Add(co);
-				}
-				else
-				{
-					co.wait = NextFrame;
-				}
+				more = co.routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+				more = false;
+			}
+			co.running = false;
+			if (co.stopped || !more)
+			{
+				Finish(co);
 				return;
+			}
+			object y = co.routine.Current;
+			co.frame = frameCount;
+			co.waitOn = y;
+			if (y is WaitForSeconds w)
+			{
+				co.wait = Seconds;
+				co.until = time + w.seconds;
+			}
+			else if (y is WaitForEndOfFrame)
+			{
+				co.wait = EndOfFrame;
+			}
+			else if (y is WWW)
+			{
+				co.wait = Web;
+			}
+			else
+			{
+				co.wait = NextFrame;
 			}
 		}
 
-		// One pass over the waiting coroutines: the frame's (null, seconds, WWW, nested) or, with
+		// One pass over the waiting coroutines: the frame's (null, seconds, WWW) or, with
 		// endOfFrame, those waiting for the end of the frame. None runs twice in a pass.
 		internal static void RunCoroutines(bool endOfFrame)
 		{
@@ -212,10 +176,6 @@ namespace UnityEngine
 				if (co.wait == EndOfFrame || endOfFrame)
 				{
 					ready = co.wait == EndOfFrame && endOfFrame;
-				}
-				else if (co.wait == Child)
-				{
-					ready = ((Coroutine)co.waitOn).done;
 				}
 				else if (co.frame >= frameCount)
 				{

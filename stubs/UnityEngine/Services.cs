@@ -51,24 +51,10 @@ namespace UnityEngine
 		{
 			Console.Error.WriteLine("Error: " + message);
 		}
-
-		public static void LogException(Exception exception)
-		{
-			Engine.LogException(exception);
-		}
 	}
 
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("")
-		{
-		}
-
-		public TextAsset(string text)
-		{
-			bytes = Encoding.UTF8.GetBytes(text);
-		}
-
 		internal TextAsset(byte[] data)
 		{
 			bytes = data;
@@ -81,33 +67,15 @@ namespace UnityEngine
 	// Files under Application.dataPath + "/Resources"; "Map/3" finds Map/3.bytes (any extension).
 	public static class Resources
 	{
+		// The game loads only text assets.
 		public static T Load<T>(string path) where T : Object
 		{
-			return Load(path, typeof(T)) as T;
-		}
-
-		public static Object Load(string path, Type type)
-		{
 			string file = FindFile(path);
-			if (file == null)
+			if (file == null || typeof(T) != typeof(TextAsset))
 			{
 				return null;
 			}
-			Object asset;
-			if (type == typeof(TextAsset))
-			{
-				asset = new TextAsset(File.ReadAllBytes(file));
-			}
-			else if (type == typeof(GameObject))
-			{
-				asset = EngineHost.CreatePrefab(Path.GetFileName(path));
-			}
-			else
-			{
-				asset = (Object)Activator.CreateInstance(type, true);
-			}
-			asset.name = Path.GetFileName(path);
-			return asset;
+			return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) } as T;
 		}
 
 		private static string FindFile(string path)
@@ -132,20 +100,21 @@ namespace UnityEngine
 		}
 	}
 
-	// Kept in persistentDataPath/PlayerPrefs.txt, one "key<TAB>type<TAB>value" line a key.
+	// Kept in persistentDataPath/PlayerPrefs.txt, one "key<TAB>value" line a key; the game stores
+	// only whole numbers.
 	public static class PlayerPrefs
 	{
-		private static Dictionary<string, KeyValuePair<string, string>> entries;
+		private static Dictionary<string, int> entries;
 		private static string loadedFrom;
 
-		private static Dictionary<string, KeyValuePair<string, string>> Entries
+		private static Dictionary<string, int> Entries
 		{
 			get
 			{
 				string dir = Application.persistentDataPath;
 				if (entries == null || loadedFrom != dir)
 				{
-					entries = new Dictionary<string, KeyValuePair<string, string>>();
+					entries = new Dictionary<string, int>();
 					loadedFrom = dir;
 					string file = Path.Combine(dir, "PlayerPrefs.txt");
 					if (File.Exists(file))
@@ -153,9 +122,9 @@ namespace UnityEngine
 						foreach (string line in File.ReadAllLines(file))
 						{
 							string[] parts = line.Split('\t');
-							if (parts.Length == 3)
+							if (parts.Length == 2 && int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int value))
 							{
-								entries[Unescape(parts[0])] = new KeyValuePair<string, string>(parts[1], Unescape(parts[2]));
+								entries[parts[0]] = value;
 							}
 						}
 					}
@@ -164,31 +133,23 @@ namespace UnityEngine
 			}
 		}
 
-		private static string Get(string key, string type)
-		{
-			return Entries.TryGetValue(key, out KeyValuePair<string, string> e) && e.Key == type ? e.Value : null;
-		}
-
-		private static void Set(string key, string type, string value)
-		{
-			Entries[key] = new KeyValuePair<string, string>(type, value);
-			Save();
-		}
-
 		public static int GetInt(string key, int defaultValue = 0)
 		{
-			string v = Get(key, "int");
-			return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+			return Entries.TryGetValue(key, out int value) ? value : defaultValue;
 		}
 
-		public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
+		public static void SetInt(string key, int value)
+		{
+			Entries[key] = value;
+			Save();
+		}
 
 		public static void Save()
 		{
 			StringBuilder sb = new StringBuilder();
-			foreach (KeyValuePair<string, KeyValuePair<string, string>> e in Entries)
+			foreach (KeyValuePair<string, int> e in Entries)
 			{
-				sb.Append(Escape(e.Key)).Append('\t').Append(e.Value.Key).Append('\t').Append(Escape(e.Value.Value)).Append('\n');
+				sb.Append(e.Key).Append('\t').Append(e.Value.ToString(CultureInfo.InvariantCulture)).Append('\n');
 			}
 			Directory.CreateDirectory(loadedFrom);
 			File.WriteAllText(Path.Combine(loadedFrom, "PlayerPrefs.txt"), sb.ToString());
@@ -198,29 +159,6 @@ namespace UnityEngine
 		{
 			entries = null;
 			loadedFrom = null;
-		}
-
-		private static string Escape(string s)
-		{
-			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-		}
-
-		private static string Unescape(string s)
-		{
-			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < s.Length; i++)
-			{
-				if (s[i] == '\\' && i + 1 < s.Length)
-				{
-					char c = s[++i];
-					sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
-				}
-				else
-				{
-					sb.Append(s[i]);
-				}
-			}
-			return sb.ToString();
 		}
 	}
 
@@ -255,12 +193,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32
+		Escape = 27
 	}
 
 	public struct Touch
