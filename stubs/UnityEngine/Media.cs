@@ -39,14 +39,6 @@ namespace UnityEngine
 			}
 			set { own = value; }
 		}
-
-		internal override void OnCopied()
-		{
-			if (own != null)
-			{
-				own = (Material)own.CloneRaw();
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer

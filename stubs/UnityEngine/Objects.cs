@@ -56,7 +56,6 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object FindObjectOfType(Type type) => Engine.Find(type, true).Find(o => true);
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find(typeof(T), false).ConvertAll(o => (T)o).ToArray();
-
 	}
 
 	public sealed class GameObject : Object
@@ -64,10 +63,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeFlag = true;
 		internal bool isAsset;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name) : this(name, new RectTransform())
 		{
@@ -103,24 +98,7 @@ namespace UnityEngine
 		}
 
 		// Active in the hierarchy and part of the running game (not destroyed, not under an asset).
-		internal bool IsActiveLive
-		{
-			get
-			{
-				if (destroyed)
-				{
-					return false;
-				}
-				for (Transform t = transform; t != null; t = t.parentT)
-				{
-					if (!t.gameObject.activeFlag || t.gameObject.isAsset)
-					{
-						return false;
-					}
-				}
-				return true;
-			}
-		}
+		internal bool IsActiveLive => activeInHierarchy && IsLive;
 
 		internal bool IsLive
 		{
@@ -167,17 +145,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>()
-		{
-			foreach (Component c in components)
-			{
-				if (c is T found)
-				{
-					return found;
-				}
-			}
-			return default(T);
-		}
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
 		public Component GetComponent(Type type)
 		{
@@ -254,11 +222,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-
-		// Called on a fresh copy made by Instantiate, after its references were pointed at the copies.
-		internal virtual void OnCopied()
-		{
-		}
 	}
 
 	// Registry of objects, destruction and copying.
@@ -294,10 +257,6 @@ namespace UnityEngine
 				if (!go.IsActiveLive)
 				{
 					continue;
-				}
-				if (type.IsInstanceOfType(go))
-				{
-					found.Add(go);
 				}
 				foreach (Component c in go.components)
 				{
@@ -336,11 +295,6 @@ namespace UnityEngine
 				{
 					parent.children.Remove(go.transform);
 				}
-			}
-			else if (obj is Transform)
-			{
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'.");
-				return;
 			}
 			else if (obj is Component c)
 			{
@@ -446,13 +400,7 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			}
-			GameObject root = original as GameObject ?? (original as Component)?.gameObject;
-			if (root == null)
-			{
-				Object copy = original.CloneRaw();
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject root = original as GameObject ?? ((Component)original).gameObject;
 			return CopyTree(root)[original];
 		}
 
@@ -513,7 +461,6 @@ namespace UnityEngine
 						f.SetValue(c, mapped);
 					}
 				}
-				c.OnCopied();
 				Register(c);
 			}
 			if (!building)
@@ -576,10 +523,6 @@ namespace UnityEngine
 					copy.Add(CopyValue(item, map));
 				}
 				return copy;
-			}
-			if (value is Events.UnityEvent e)
-			{
-				return e.CopyFor(target => CopyValue(target, map));
 			}
 			return value;
 		}

@@ -22,19 +22,6 @@ namespace UnityEngine.Events
 				call();
 			}
 		}
-
-		// For Instantiate: listeners on objects of the copied hierarchy are bound to their copies.
-		internal UnityEvent CopyFor(Func<object, object> map)
-		{
-			UnityEvent copy = (UnityEvent)MemberwiseClone();
-			copy.calls = new List<UnityAction>();
-			foreach (UnityAction call in calls)
-			{
-				object target = call.Target == null ? null : map(call.Target);
-				copy.calls.Add(ReferenceEquals(target, call.Target) ? call : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, call.Method));
-			}
-			return copy;
-		}
 	}
 }
 
