@@ -183,7 +183,7 @@ public static class Scenes
 		GameObject pinVisualizer = new GameObject( "PinVisualizer" );
 		pinVisualizer.transform.SetParent( canvas.transform );
 		_pinImages = Enumerable.Range( 1, 10 ).Select( i => image( "PinImage" + i, pinVisualizer, "PinStand" ) ).ToArray();
-		_rows = new[] { at( new GameObject( "Row1" ), Vector3.zero ).transform, at( new GameObject( "Row2" ), Vector3.zero ).transform };
+		_rows = new[] { new GameObject( "Row1" ).transform, new GameObject( "Row2" ).transform };
 
 		GameObject tutorialObject = popup( "TutorialPopup", canvas, null );
 		TutorialPopup tutorial = add<TutorialPopup>( tutorialObject, "_hintText", text( "TutorialHint", tutorialObject, "" ) );
@@ -207,7 +207,7 @@ public static class Scenes
 		enemyBubble.transform.SetParent( messageBox.transform );
 		add<MessageBox>( messageBox, "_imgIcon", image( "Icon", messageBox, null ), "_myBG", myBubble, "_enemyBG", enemyBubble,
 			"_sprIconList", Enumerable.Range( 0, 8 ).Select( i => art<Sprite>( "Chat" + i ) ).ToArray() );
-		MessageManager messages = add<MessageManager>( chat, "_content", at( new GameObject( "MessageContent" ), Vector3.zero ).transform, "_messageBox", messageBox );
+		MessageManager messages = add<MessageManager>( chat, "_content", new GameObject( "MessageContent" ).transform, "_messageBox", messageBox );
 		for( int i = 0; i < 4; i++ )
 		{
 			GameObject chatButton = new GameObject( "Chat" + i );

@@ -61,7 +61,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root => parentT == null ? this : parentT.root;
 		public int childCount => children.Count;
 
 		public Transform GetChild(int index)
@@ -80,14 +79,6 @@ namespace UnityEngine
 			if (ReferenceEquals(p, parentT))
 			{
 				return;
-			}
-			for (Transform t = p; t != null; t = t.parentT)
-			{
-				if (ReferenceEquals(t, this))
-				{
-					Debug.LogError("Can't make '" + name + "' a child of itself or of its own child.");
-					return;
-				}
 			}
 			Vector3 worldPos = position;
 			Vector3 worldScale = lossyScale;
