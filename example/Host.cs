@@ -16,7 +16,7 @@ public static class Host
 {
 	private static object _last;
 
-	public static void Start( GameManager.GameModeType mode, bool isComputer, string runDir )
+	public static void Start( GameManager.GameModeType mode, bool isComputer, string runDir, bool isBonusStage = false )
 	{
 		Application.dataPath = findSrc();
 		Application.persistentDataPath = Path.Combine( runDir, "persistent" );
@@ -24,7 +24,7 @@ public static class Host
 		Directory.CreateDirectory( Application.persistentDataPath );
 		Directory.CreateDirectory( Application.temporaryCachePath );
 
-		Scenes.Register( mode, isComputer );
+		Scenes.Register( mode, isComputer, isBonusStage );
 		SceneManager.LoadScene( "Intro" );
 	}
 

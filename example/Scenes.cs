@@ -27,11 +27,11 @@ public static class Scenes
 	private static Image[] _pinImages = new Image[ 0 ];
 	private static Transform[] _rows = new Transform[ 0 ];
 
-	public static void Register( GameManager.GameModeType mode, bool isComputer )
+	public static void Register( GameManager.GameModeType mode, bool isComputer, bool isBonusStage )
 	{
 		SceneManager.Register( "Intro", intro );
 		// The main menu is not part of this code: the lane scene stands under its name.
-		SceneManager.Register( "MainScene", () => lane( mode, isComputer ) );
+		SceneManager.Register( "MainScene", () => lane( mode, isComputer, isBonusStage ) );
 	}
 
 	private static void intro()
@@ -42,16 +42,19 @@ public static class Scenes
 		go.AddComponent<ImageLoader>();
 	}
 
-	private static void lane( GameManager.GameModeType mode, bool isComputer )
+	private static void lane( GameManager.GameModeType mode, bool isComputer, bool isBonusStage )
 	{
-		// The menu's part: the mode, the opponent and, for MULTI, the names the network layer gives.
+		// The menu's part: the mode, the opponent, the bonus stage and, for MULTI, the names the
+		// network layer gives.
 		GameManager gm = GameManager.Instance;
 		gm.gameMode = mode;
 		gm.isComputer = isComputer;
+		gm.isBonusStage = isBonusStage;
 		gm.startPlayer = 1;
 		gm.myName = "PLAYER";
 		gm.enemyName = isComputer ? "COMPUTER" : "OPPONENT";
-		bool isWide = mode == GameManager.GameModeType.PIN_100;
+		// The bonus stage is played on the 100-pin lane.
+		bool isWide = mode == GameManager.GameModeType.PIN_100 || isBonusStage;
 
 		Physics.IgnoreLayerCollision( LayerMask.NameToLayer( "GhostBall" ), LayerMask.NameToLayer( "Obstacle" ) );
 

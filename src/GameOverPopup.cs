@@ -22,7 +22,7 @@ public class GameOverPopup : MonoBehaviour
 		}
 		else
 		{
-			_scoreText.text = string.Format( "SCORE  {0}", Game.Instance.getTotalScore( 1 ) );
+			_scoreText.text = string.Format( "SCORE  {0}", GameManager.Instance.isBonusStage ? Game.Instance.getBonusTotalPin() : Game.Instance.getTotalScore( 1 ) );
 		}
 
 		string path = null;

@@ -152,7 +152,9 @@ public class UIIngame : MonoBehaviour
 			}
 		}
 
-		_totalScoreTexts[ row ].text = Game.Instance.getTotalScore( player ).ToString();
+		// A bonus stage's total is every pin down, over all the times its racks were set.
+		int total = GameManager.Instance.isBonusStage ? Game.Instance.getBonusTotalPin() : Game.Instance.getTotalScore( player );
+		_totalScoreTexts[ row ].text = total.ToString();
 	}
 
 	public void setVisibleFrame( int frame )

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -82,6 +83,27 @@ public class MatchTests
 		Assert.Contains( "popup GameOverPopup", screen );
 		Assert.Matches( "FinalScore: SCORE  [1-9][0-9]", screen );
 		Assert.Equal( 1, CytarenSdk.Instance.interstitialRequests );
+	}
+
+	static int pinsDown()
+	{
+		return Object.FindObjectsOfType<PinControl>().Sum( r => Play.Get<Rigidbody[]>( r, "_pins" ).Count( p => !p.gameObject.activeSelf ) );
+	}
+
+	[Fact]
+	public void ABonusStageKeepsStandingPinsIntoTheNextFrameAndTotalsAllPinsDown()
+	{
+		Play.Start( GameManager.GameModeType.STAGE, bonus: true );
+		Play.ToLane();
+		Assert.Contains( "GoalText: GOAL 40", Play.Screen() );
+		Play.Throw( 0, 0, 13 );
+		int first = pinsDown();
+		Play.Throw( -240, 0, 13 );
+		int down = pinsDown();
+		Assert.True( down > first );
+		string screen = Play.Screen();
+		Assert.Contains( $"Row1: | {first} | {down} |", screen );
+		Assert.Contains( "Total1: " + down + "\n", screen );
 	}
 
 	[Fact]

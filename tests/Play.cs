@@ -12,13 +12,13 @@ public static class Play
 {
 	public static string Dir;
 
-	public static void Start( GameManager.GameModeType mode, bool isComputer = true, Action saved = null, string dir = null )
+	public static void Start( GameManager.GameModeType mode, bool isComputer = true, Action saved = null, string dir = null, bool bonus = false )
 	{
 		EngineHost.Reset();
 		forget();
 		UnityEngine.Random.InitState( 7 );
 		Dir = dir ?? Path.Combine( Path.GetTempPath(), "bowling-test-" + Guid.NewGuid().ToString( "N" ) );
-		Host.Start( mode, isComputer, Dir );
+		Host.Start( mode, isComputer, Dir, bonus );
 		if( saved != null )
 		{
 			// The player's saved data, written by the test's own call before the intro loads it.
