@@ -234,11 +234,10 @@ public class Game : MonoBehaviour
 
 		bool isLoadTemp = false;
 
-		// A saved unfinished match, if present, takes the place of fresh setup; path stays null in
-		// other modes and File.Exists then returns false.
-		if( File.Exists( path ) )
+		// A saved unfinished match, if present and whole, takes the place of fresh setup; path stays
+		// null in other modes and File.Exists then returns false.
+		if( File.Exists( path ) && loadTemp( path ) )
 		{
-			loadTemp( path );
 			isLoadTemp = true;
 		}
 		else if( GameManager.Instance.gameMode == GameManager.GameModeType.STAGE )
@@ -1666,20 +1665,34 @@ public class Game : MonoBehaviour
 		ms.Close();	
 	}
 
-	public void loadTemp( string path )
+	public bool loadTemp( string path )
 	{
 		FileStream fs = new FileStream( path, FileMode.Open );
 		BinaryReader br = new BinaryReader( fs );
 		
-		int length = br.ReadInt32();
+		byte[] b;
+		long sum;
 		
-		byte[] b = br.ReadBytes(length );
-		
-		long sum = br.ReadInt64();
-		
-		br.Close();
-		
-		fs.Close();
+		// A file cut short or with a broken length can't be resumed; the caller sets up a fresh
+		// match instead.
+		try
+		{
+			int length = br.ReadInt32();
+			
+			b = br.ReadBytes(length );
+			
+			sum = br.ReadInt64();
+		}
+		catch( Exception )
+		{
+			return false;
+		}
+		finally
+		{
+			br.Close();
+			
+			fs.Close();
+		}
 		
 		long sum2 = 0;
 		
@@ -1776,6 +1789,8 @@ public class Game : MonoBehaviour
 
 		br.Close();
 		mem.Close();
+
+		return true;
 	}
 
 	public void startCamMove()

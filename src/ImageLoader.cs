@@ -19,7 +19,7 @@ public class ImageLoader : MonoBehaviour
 		WWW www = new WWW( url );
 		yield return www;
 		
-		if( www.size == 0 )
+		if( www.size == 0 || !string.IsNullOrEmpty( www.error ) )
 		{
 			StopCoroutine( "LoadImage" );
 		}
@@ -28,7 +28,7 @@ public class ImageLoader : MonoBehaviour
 			byte[] imgData = www.bytes;
 			
 			// The substring keeps the leading '/', so ".../img/a.png" becomes persistentDataPath +
-			// "/a.png"; an empty download writes no file.
+			// "/a.png"; an empty or failed download writes no file.
 			File.WriteAllBytes( Application.persistentDataPath + url.Substring(url.LastIndexOf( '/' )), imgData );
 		}
 		

@@ -21,7 +21,7 @@ public class JSONLoader : MonoBehaviour {
 	#endregion
 
 	/// <summary>
-	/// Downloads once per start and overwrites the cached file; an empty response leaves any
+	/// Downloads once per start and overwrites the cached file; an empty or failed response leaves any
 	/// previous file in place.
 	/// </summary>
 	IEnumerator JSON_Download(){
@@ -29,7 +29,7 @@ public class JSONLoader : MonoBehaviour {
         
 		yield return www;
 		
-		if(www.size == 0)
+		if(www.size == 0 || !string.IsNullOrEmpty(www.error))
 		{
 			StopCoroutine("JSON_Download");
 		}
@@ -38,6 +38,8 @@ public class JSONLoader : MonoBehaviour {
 			byte[] data = www.bytes;
             File.WriteAllBytes(Application.temporaryCachePath+"/topic_push.json", data);
 		}
+
+		www.Dispose();
 	}
 	#endregion
 }

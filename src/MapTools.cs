@@ -113,12 +113,12 @@ public class MapTools : MonoBehaviour {
 			}
 			
 			obsText = string.Format("{0}|{1}", obsText, obstacles[i]._action.ToString());
-			// Vector3.ToString gives "(x, y, z)" with one decimal place, so finer positions are
-			// rounded when saved.
-			obsText = string.Format("{0}|{1}", obsText, obstacles[i].transform.localPosition.ToString());
-			obsText = string.Format("{0}|{1}", obsText, obstacles[i].obstacleRotation.ToString());
-			obsText = string.Format("{0}|{1}", obsText, obstacles[i].obstacleScale.ToString());
-			obsText = string.Format("{0}|{1}", obsText, obstacles[i].getTargetPosition().ToString());
+			// Vector3.ToString("G9") gives "(x, y, z)" with every digit a float holds, so a save
+			// and reload keeps each obstacle where it was.
+			obsText = string.Format("{0}|{1}", obsText, obstacles[i].transform.localPosition.ToString("G9"));
+			obsText = string.Format("{0}|{1}", obsText, obstacles[i].obstacleRotation.ToString("G9"));
+			obsText = string.Format("{0}|{1}", obsText, obstacles[i].obstacleScale.ToString("G9"));
+			obsText = string.Format("{0}|{1}", obsText, obstacles[i].getTargetPosition().ToString("G9"));
 			obsText = string.Format("{0}|{1}", obsText, obstacles[i].getExtraValue().ToString());
 			obsText = string.Format("{0}|{1}", obsText, obstacles[i].getStopTime().ToString());
 		}
@@ -422,9 +422,9 @@ public class MapTools : MonoBehaviour {
 				
 				for(int j = 2; j < parsingData.Length; j+=16){
 					if(!string.IsNullOrEmpty(parsingData[j])){
-						// Only the block at column 2 starts the string, so a blank first block
-						// leaves a leading '|' in the output.
-						if(j == 2) {
+						// The first filled block starts the string, so blank blocks before it add
+						// no '|'.
+						if(string.IsNullOrEmpty(obsText)) {
 							obsText = string.Format("{0}", parsingData[j]);
 						}
 						else {
@@ -442,7 +442,7 @@ public class MapTools : MonoBehaviour {
 						// example z=10 and offset 5 give 75.
 						targetPosition.z = float.Parse(parsingData[j+4]) + float.Parse (parsingData[j+13]) + 60f;
 						
-						obsText = string.Format("{0}|{1}", obsText, targetPosition.ToString());
+						obsText = string.Format("{0}|{1}", obsText, targetPosition.ToString("G9"));
 						obsText = string.Format("{0}|{1}", obsText, parsingData[j+14]);
 						obsText = string.Format("{0}|{1}", obsText, parsingData[j+15]);
 					}

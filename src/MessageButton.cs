@@ -13,9 +13,11 @@ public class MessageButton : MonoBehaviour {
 	
 	private void OnEnable(){
 		// The coroutine stops when the object is disabled, so re-enabling after the cooldown has
-		// passed turns the button back on here.
+		// passed turns the button back on here, and re-enabling during it waits out the rest.
 		if (Time.time >= _lastMessagingTime + 10.0f)
 			GetComponent<UnityEngine.UI.Button> ().interactable = true;
+		else if (!GetComponent<UnityEngine.UI.Button> ().interactable)
+			StartCoroutine (reactiveButton ());
 	}
 	
 	public void OnClick(){
@@ -27,7 +29,7 @@ public class MessageButton : MonoBehaviour {
 	}
 	
 	IEnumerator reactiveButton(){
-		yield return new WaitForSeconds(10.0f);
+		yield return new WaitForSeconds(_lastMessagingTime + 10.0f - Time.time);
 		GetComponent<UnityEngine.UI.Button> ().interactable = true;
 	}
 }

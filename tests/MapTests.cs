@@ -57,7 +57,8 @@ public class MapTests
 	{
 		MapTools mapTools = tools();
 		File.WriteAllText( Application.dataPath + "/Resources/Stage.csv", "level,frames,bg,lane\n5,3,BG_Normal4,Lane_Normal2,11,1,22,2,33,3,44,4\n" );
-		File.WriteAllText( Application.dataPath + "/Resources/Obstacle.csv", "level,frame\n5,1,Block,MOVE,1,0.5,30,0,0,0,1,1,1,2,0,-60,3,1\n" );
+		File.WriteAllText( Application.dataPath + "/Resources/Obstacle.csv", "level,frame\n5,1,Block,MOVE,1,0.5,30,0,0,0,1,1,1,2,0,-60,3,1\n"
+			+ "5,2,,,,,,,,,,,,,,,,,Pillar,NONE,-1,1,40,0,0,0,1,1,1,0,0,-60,0,0\n" );
 		Play.Do( "call MapTools.convertStage", "call MapTools.convertFrame" );
 		mapTools.loadStageData( 5, false );
 		mapTools.loadFrameData( 5, 0, false );
@@ -68,5 +69,9 @@ public class MapTests
 		Assert.Equal( new Vector3( 1, 0.5f, 30 ), obstacle.transform.localPosition );
 		Assert.Equal( new Vector3( 3, 0.5f, 30 ), obstacle.getTargetPosition() );
 		Assert.Equal( 3f, obstacle.getExtraValue() );
+
+		// A row whose first block is blank still loads the block after it.
+		mapTools.loadFrameData( 5, 1, false );
+		Assert.Equal( Obstacle.ObstacleType.Pillar, mapTools.GetComponentInChildren<Obstacle>()._type );
 	}
 }

@@ -118,6 +118,13 @@ public class MatchTests
 		string screen = Play.Screen();
 		Assert.Contains( "Row1: | 6 - |", screen );
 		Assert.Contains( "Total1: 6", screen );
+
+		// A save cut short starts a fresh match.
+		string path = Play.Dir + "/persistent/temp_offline.dat";
+		File.WriteAllBytes( path, File.ReadAllBytes( path )[..6] );
+		Play.Start( GameManager.GameModeType.OFFLINE, dir: Play.Dir );
+		Play.Do( "wait 3.2" );
+		Assert.Contains( "Row1: |  |", Play.Screen() );
 	}
 
 	// The lane scene, started and left before the first throw, for the rules below.

@@ -66,6 +66,17 @@ public class MultiTests
 		Assert.Contains( "bubble mine Chat1", Play.Screen() );
 		Play.Do( "wait 7" );
 		Assert.Contains( "button Chat2\n", Play.Screen() );
+
+		// Hidden and shown again during the cooldown, the button still comes back when it ends.
+		Play.Do( "click Chat2", "wait 1" );
+		GameObject chat = GameObject.Find( "Chat" );
+		chat.SetActive( false );
+		Play.Do( "wait 1" );
+		chat.SetActive( true );
+		Play.Do( "wait 7" );
+		Assert.Contains( "button Chat2 (off)", Play.Screen() );
+		Play.Do( "wait 1.1" );
+		Assert.Contains( "button Chat2\n", Play.Screen() );
 	}
 
 	[Fact]

@@ -57,8 +57,10 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Vector3 v && Equals(v);
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 
-		// "(x.x, y.y, z.z)": map files are written with it and read back by splitting on ", ".
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+		// "(x.x, y.y, z.z)", or each part in the given format: map files are written with it and
+		// read back by splitting on ", ".
+		public override string ToString() => ToString("F1");
+		public string ToString(string format) => string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture));
 	}
 
 	public struct Vector2 : IEquatable<Vector2>

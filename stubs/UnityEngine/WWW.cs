@@ -48,6 +48,7 @@ namespace UnityEngine
 		public bool isDone => fetch.IsCompleted;
 		public byte[] bytes => isDone && failure == null ? data : new byte[0];
 		public int size => bytes.Length;
+		public string error => isDone ? failure : null;
 
 		internal void WaitDone()
 		{
