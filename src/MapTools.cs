@@ -246,13 +246,13 @@ public class MapTools : MonoBehaviour {
 
 	public void createBG(BGType type){
 		_bgType = type;
-		GameObject bgPart = (GameObject)GameObject.Instantiate(_backgroundList[(int)type]);
+		GameObject bgPart = GameObject.Instantiate(_backgroundList[(int)type]);
 		bgPart.transform.SetParent(_backgroundParents.transform);
 		bgPart.transform.localPosition = Vector3.zero;
 	}
 	public void createLane(LaneType type){
 		_laneType = type;
-		GameObject lane = (GameObject) Instantiate(_laneList[(int)type]);
+		GameObject lane = Instantiate(_laneList[(int)type]);
 		lane.transform.SetParent(_backgroundParents.transform);
 		lane.transform.localPosition = Vector3.zero;
 	}
@@ -322,7 +322,7 @@ public class MapTools : MonoBehaviour {
 	}
 
 	void createObstacle(Obstacle.ObstacleType type, Obstacle.ObstacleActionType actionType, Vector3 position, Vector3 rotation, Vector3 scale, Vector3 targetPosition, float actionTime, float stopTime){
-		GameObject obstacle = (GameObject)Instantiate(_obstacleList[(int)type]);
+		GameObject obstacle = Instantiate(_obstacleList[(int)type]);
 		obstacle.transform.parent = this.gameObject.transform;
 		obstacle.transform.localPosition = position;
 		obstacle.GetComponent<Obstacle>().obstacleRotation = rotation;
@@ -338,7 +338,7 @@ public class MapTools : MonoBehaviour {
 
 
 	public GameObject createDefaultObstacle(){
-		GameObject obstacle = (GameObject)GameObject.Instantiate (_obstacleList[(int)_createObstacleType]);
+		GameObject obstacle = GameObject.Instantiate (_obstacleList[(int)_createObstacleType]);
 		obstacle.transform.parent = this.gameObject.transform;
 		// Taking the world position as local position keeps the prefab's authored offset under
 		// this parent.

@@ -32,7 +32,7 @@ public class MessageManager : MonoBehaviour {
 		GameObject tmpMessageBox;
 		
 		if (_disabledMessageBox.Count == 0) {
-			tmpMessageBox = (GameObject)Instantiate(_messageBox);
+			tmpMessageBox = Instantiate(_messageBox);
 			tmpMessageBox.GetComponent<MessageBox>().setManager(this);
 			tmpMessageBox.GetComponent<MessageBox>().setMessage(type, isMyMessage);
 			tmpMessageBox.transform.SetParent(_content.transform);
