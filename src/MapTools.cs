@@ -521,17 +521,17 @@ public class MapTools : MonoBehaviour {
 		
 		string parsingString = string.Format("{0}", ob._type.ToString());
 		parsingString = string.Format("{0}|{1}", parsingString, ob._action.ToString());
-		parsingString = string.Format("{0}|{1}", parsingString, getObstablePosition(index, position).ToString ());
+		parsingString = string.Format("{0}|{1}", parsingString, getObstaclePosition(index, position).ToString ());
 		parsingString = string.Format("{0}|{1}", parsingString, ob.transform.localEulerAngles.ToString());
 		parsingString = string.Format("{0}|{1}", parsingString, ob.transform.localScale.ToString());
-		parsingString = string.Format("{0}|{1}", parsingString, (ob.getTargetPosition() + getObstablePosition(index, position) + new Vector3(0, 0, 60)).ToString());
+		parsingString = string.Format("{0}|{1}", parsingString, (ob.getTargetPosition() + getObstaclePosition(index, position) + new Vector3(0, 0, 60)).ToString());
 		parsingString = string.Format("{0}|{1}", parsingString, ob.getExtraValue().ToString());
 		parsingString = string.Format("{0}|{1}", parsingString, ob.getStopTime().ToString());
 		
 		return parsingString;
 	}
 	
-	private Vector3 getObstablePosition(int type, int posIndex){
+	private Vector3 getObstaclePosition(int type, int posIndex){
 		Vector3 position = Vector3.zero;
 		TextAsset PositionData = Resources.Load<TextAsset>("position");
 		string[] positionString = PositionData.text.Split(new char[] { '\n' });

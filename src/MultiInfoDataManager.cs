@@ -54,7 +54,7 @@ public class MultiInfoDataManager : MonoBehaviour
 		_myNetworkStatus.sprite = _sprNetworkOk;
 		_enemyNetworkStatus.sprite = _sprNetworkOk;
 
-		StartCoroutine(checkNewworkStatus());
+		StartCoroutine(checkNetworkStatus());
 	}
 
 	private void OnDisable()
@@ -62,7 +62,7 @@ public class MultiInfoDataManager : MonoBehaviour
 		StopAllCoroutines();
 	}
 
-	private IEnumerator checkNewworkStatus()	// 상대방 와이파이 상황 체크
+	private IEnumerator checkNetworkStatus()	// 상대방 와이파이 상황 체크
 	{
 		while (true)
 		{
