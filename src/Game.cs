@@ -617,20 +617,20 @@ public class Game : MonoBehaviour
 			}
 		}
 		
-		Score _lastScore = null;
+		Score lastScore = null;
 
 		if( currentPlayer == 1 )
 		{
 			if( _myScore.Count > 1 )
 			{
-				_lastScore = _myScore[ _myScore.Count - 2 ];
+				lastScore = _myScore[ _myScore.Count - 2 ];
 			}
 		}
 		else
 		{
 			if( _enemyScore.Count > 1 )
 			{
-				_lastScore = _enemyScore[ _enemyScore.Count - 2 ];
+				lastScore = _enemyScore[ _enemyScore.Count - 2 ];
 			}
 		}
 
@@ -640,7 +640,7 @@ public class Game : MonoBehaviour
 		}
 		else
 		{
-			ingameUI.setPinStateNotice( _lastSplitState, _lastScore, temp, pinBitmask, currentPlayer == 1 ? _myStrikeChains : _enemyStrikeChains );
+			ingameUI.setPinStateNotice( _lastSplitState, lastScore, temp, pinBitmask, currentPlayer == 1 ? _myStrikeChains : _enemyStrikeChains );
 		}
 		
 		yield break;
@@ -1264,12 +1264,12 @@ public class Game : MonoBehaviour
 
 	public void setRandomBonusPin()
 	{
-		int ban = getBonusAblePinBitmask();
+		int bonusAble = getBonusAblePinBitmask();
 
 		List<int> tempList = new List<int>();
 		for( int i = 0; i < 10; i++ )
 		{
-			int target = ban >> i;
+			int target = bonusAble >> i;
 
 			if( ( target & 1 ) == 1 )
 			{
@@ -1286,7 +1286,7 @@ public class Game : MonoBehaviour
 		{
 			int index = tempList[ i ];
 			
-			// Shift binds tighter than the subtraction here, so this is 1 << (index - 1), which
+			// The subtraction binds tighter than the shift, so this is 1 << (index - 1), which
 			// turns the 1-based pin number back into its bit.
 			bonusPinBitmask |= 1 << index - 1;
 		}
