@@ -405,12 +405,6 @@ public class Game : MonoBehaviour
 			GameManager.Instance._receivePinInfo[i]._isKinematic = temp2;
 		}
 
-		string result = string.Empty;
-		for( int i = 0; i < 10; i++ )
-		{
-			result += !GameManager.Instance._receivePinInfo[i]._isKinematic ? "false, " : "true, ";
-		}
-
 		if( ( data[0] & 32 ) != 0 )
 		{
 			Game.Instance.skipRound();
@@ -1507,12 +1501,6 @@ public class Game : MonoBehaviour
 			Array.Copy( b, 0, sendBytes, index, b.Length );
 			
 			index += b.Length;
-		}
-		
-		string ddd = string.Empty;
-		for( int i = 0; i < 10; i++ )
-		{
-			ddd += !GameManager.Instance._sendPinInfo[ i ]._isKinematic ? "false, " : "true, ";
 		}
 	}
 

@@ -12,8 +12,6 @@ public class Initialize : MonoBehaviour {
         // 플레이어 데이터 로드 i6
         PlayerInfo.Instance.load();
 		
-		string myLanguageCode = GameManager.Instance.myLanguage;
-		
 		StartCoroutine (changeScene ());
 	}
 
