@@ -1,7 +1,4 @@
 using UnityEngine;
-/// <summary>
-/// Move ball.
-/// </summary>
 using System.Collections;
 using System.Collections.Generic;
 
@@ -462,7 +459,7 @@ public class MoveBall : MonoBehaviour
 	/// <returns>The control position.</returns>
 	/// <param name="current">Current.</param>
 	/// <param name="forward">Forward.</param>
-	/// <param name="backword">Backword.</param>
+	/// <param name="backward">Backward.</param>
 	private Vector3[] getControlPosition(Vector3 current, Vector3 forward, Vector3 backward)
 	{
 		float f = 0.5f; // 곡선 개형(반시계 방향으로 회전 0.75) (시계 방향으로 회전 0.35)

@@ -1,9 +1,5 @@
 using UnityEngine;
 using System.Collections;
-
-/// <summary>
-/// Multi information data manager
-/// </summary>
 using UnityEngine.UI;
 
 /// <summary>
