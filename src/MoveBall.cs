@@ -921,11 +921,9 @@ public class MoveBall : MonoBehaviour
 					_position.x = -1.4f;
 				}
 
-				// COMPUTER_SPLIT_TIME (1.4) is reused as the right-hand limit, mirroring -1.4 on
-				// the left.
-				if (_position.x > COMPUTER_SPLIT_TIME)
+				if (_position.x > 1.4f)
 				{																			// 볼 오른쪽 오른쪽 최소치 1.4
-					_position.x = COMPUTER_SPLIT_TIME;
+					_position.x = 1.4f;
 				}
 				transform.localPosition = _position;										// 볼 포지션값 업데이트
 
